@@ -63,11 +63,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 	    }
     }
 
+    private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+    private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+    private Memory<byte> group;
+
     protected void InitInput(int idx, ushort type, ushort id, ushort count)
-    { }
+    {
+        inputs[idx] = IODevices.Memory($"AIODrv {type} {id}");
+    }
 
     protected void InitOutput(int idx, ushort type, ushort id, ushort count)
-    { }
+    {
+        outputs[idx] = IODevices.Memory($"AIODrv {type} {id}");
+    }
 
 
     public void Open()
@@ -115,10 +123,14 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     {}
 
     public void		BeginReadGroup(int zIndex)
-    {}
+    {
+        group = inputs[zIndex];
+    }
     
     public void		BeginWriteGroup(int zIndex)
-    {}
+    {
+        group = outputs[zIndex];
+    }
 
 
     /// <summary>
@@ -127,10 +139,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     /// </summary>
     unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
     }
 
     unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
     }
 
     /// <summary>

@@ -53,11 +53,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
         }
 
+        private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+        private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+        private Memory<byte> group;
+
         protected void InitInput(int idx, ushort id)
-        {}
+        {
+            inputs[idx] = IODevices.Memory($"ECIODrv {id}");
+        }
 
         protected void InitOutput(int idx, ushort id)
-        {}
+        {
+            outputs[idx] = IODevices.Memory($"ECIODrv {id}");
+        }
 
 
         public void Open()
@@ -99,13 +107,17 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     
 
         public void BeginReadGroup(int zIndex)
-        {}
+        {
+            group = inputs[zIndex];
+        }
 
         public void EndReadGroup()
         {}
 
         public void BeginWriteGroup(int zIndex)
-        {}
+        {
+            group = outputs[zIndex];
+        }
 
         public void EndWriteGroup()
         {}
@@ -116,10 +128,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
         /// </summary>
         unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
         {
+            group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
         }
 
         unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
         {
+            new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
         }
 
 

@@ -53,11 +53,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             }
         }
 
+        private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+        private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+        private Memory<byte> group;
+
         protected void InitInput(int idx, ushort instance)
-        {}
+        {
+            inputs[idx] = IODevices.Memory($"ESIODrv {instance}");
+        }
 
         protected void InitOutput(int idx, ushort instance)
-        {}
+        {
+            outputs[idx] = IODevices.Memory($"ESIODrv {instance}");
+        }
 
 
         public void Open()
@@ -112,14 +120,17 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
         public void		BeginReadGroup(int zIndex)
         {
+            group = inputs[zIndex];
         }
     
         public void		BeginWriteGroup(int zIndex)
         {
+            group = outputs[zIndex];
         }
 
         unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
         {
+            group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
         }
 
         /// <summary>
@@ -128,6 +139,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
         /// </summary>
         unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
         {
+            new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
         }
 
 

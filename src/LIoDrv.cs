@@ -66,11 +66,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
     }
 
+    private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+    private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+    private Memory<byte> group;
+
     protected void InitInput(int idx, ushort type, ushort rack, ushort slot, ushort offset, uint sz)
-    {}
+    {
+        inputs[idx] = IODevices.Memory($"LIODrv {type} {rack} {slot}").AsMemory(offset);
+    }
 
     protected void InitOutput(int idx, ushort type, ushort rack, ushort slot, ushort offset, uint sz)
-    {}
+    {
+        outputs[idx] = IODevices.Memory($"LIODrv {type} {rack} {slot}").AsMemory(offset);
+    }
 
 
     public void Open()
@@ -121,10 +129,14 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     { }
 
     public void		BeginReadGroup(int zIndex)
-    { }
+    {
+        group = inputs[zIndex];
+    }
     
     public void		BeginWriteGroup(int zIndex)
-    { }
+    {
+        group = outputs[zIndex];
+    }
 
 
     /// <summary>
@@ -133,6 +145,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     /// </summary>
     unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
     }
 
     /// <summary>
@@ -140,6 +153,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     /// </summary>
     unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
     }
 
     /// <summary>

@@ -50,12 +50,18 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             }
         }
 
+        private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+        private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+        private Memory<byte> group;
+
         protected void InitInput(int idx, ushort id)
         {
+            inputs[idx] = IODevices.Memory($"MBCIODrv {id}");
         }
 
         protected void InitOutput(int idx, ushort id)
         {
+            outputs[idx] = IODevices.Memory($"MBCIODrv {id}");
         }
 
         public void Open()
@@ -93,10 +99,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
         public void BeginReadGroup(int zIndex)
         {
+            group = inputs[zIndex];
         }
 
         public void BeginWriteGroup(int zIndex)
         {
+            group = outputs[zIndex];
         }
 
         public void EndWriteGroup()
@@ -105,10 +113,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
         public void ReadByteBuffer(int zOffset, byte *pBuffer, int zCount)
         {
+            group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
         }
 
         public void WriteByteBuffer(int zOffset, byte *pBuffer, int zCount)
         {
+            new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
         }
 
         /// <summary>

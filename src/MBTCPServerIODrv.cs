@@ -61,11 +61,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 	    }
     }
 
+    private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+    private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+    private Memory<byte> group;
+
     protected void InitInput(int idx, ushort type, ushort  addr, ushort n)
-    {}
+    {
+        inputs[idx] = IODevices.Memory($"MBSIODrv {type}").AsMemory(2 * addr);
+    }
 
     protected void InitOutput(int idx, ushort type, ushort addr, ushort n)
-    {}
+    {
+        outputs[idx] = IODevices.Memory($"MBSIODrv {type}").AsMemory(2 * addr);
+    }
 
 
 
@@ -117,10 +125,14 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     {}
 
     public void		BeginReadGroup(int zIndex)
-    {}
+    {
+        group = inputs[zIndex];
+    }
     
     public void		BeginWriteGroup(int zIndex)
-    {}
+    {
+        group = outputs[zIndex];
+    }
 
     public void		EndWriteGroup()
     {}
@@ -131,10 +143,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     /// </summary>
     unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
     }
 
     unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
     }
 
     /// <summary>

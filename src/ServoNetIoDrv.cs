@@ -66,11 +66,19 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 	    }
     }
 
+    private readonly Dictionary<int, Memory<byte>> inputs = new Dictionary<int, Memory<byte>>();
+    private readonly Dictionary<int, Memory<byte>> outputs = new Dictionary<int, Memory<byte>>();
+    private Memory<byte> group;
+
     protected void InitInput(int idx, ushort type, ushort  net, ushort node, ushort offset, uint sz)
-    {}
+    {
+        inputs[idx] = IODevices.Memory($"SNIODrv {type} {net} {node}").AsMemory(offset);
+    }
 
     protected void InitOutput(int idx, ushort type, ushort net, ushort node, ushort offset, uint sz)
-    {}
+    {
+        outputs[idx] = IODevices.Memory($"SNIODrv {type} {net} {node}").AsMemory(offset);
+    }
 
 
     public void Open()
@@ -126,10 +134,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
 
     public void		BeginReadGroup(int zIndex)
     {
+        group = inputs[zIndex];
     }
     
     public void		BeginWriteGroup(int zIndex)
     {
+        group = outputs[zIndex];
     }
 
 
@@ -139,10 +149,12 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
     /// </summary>
     unsafe public void ReadByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        group.Span.Slice(zOffset, zCount).CopyTo(new Span<byte>(pBuffer, zCount));
     }
 
     unsafe public void WriteByteBuffer(int zOffset, byte* pBuffer, int zCount)
     {
+        new Span<byte>(pBuffer, zCount).CopyTo(group.Span.Slice(zOffset));
     }
 
     /// <summary>
