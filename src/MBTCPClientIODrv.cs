@@ -156,7 +156,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
         public byte ReadByte(int zOffset)
         {
             byte value;
-            ReadByteBuffer(zOffset, (byte *)&value, 1);
+            ReadByteBuffer(zOffset, &value, 1);
             return value;
         }
 
@@ -220,7 +220,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
         [Managed]
         public void WriteByte(int zOffset, byte zValue)
         {
-            WriteByteBuffer(zOffset, (byte *)&zValue, 1);
+            WriteByteBuffer(zOffset, &zValue, 1);
         }
 
         [Managed]
