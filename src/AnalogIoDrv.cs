@@ -49,7 +49,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort type = in_array[i].param[0];
             ushort id = in_array[i].param[1];
             ushort count = in_array[i].param[2];
-            InitInput((int)i, type, id, count);
+            InitInput(i, type, id, count);
 	    }
 	
 	    // Outputs are counted from 0 again, independent of the inputs. With two input groups and
@@ -59,7 +59,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort type = out_array[i].param[0];
             ushort id = out_array[i].param[1];
             ushort count = out_array[i].param[2];
-            InitOutput((int)i, type, id, count);
+            InitOutput(i, type, id, count);
 	    }
     }
 

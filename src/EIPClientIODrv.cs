@@ -41,14 +41,14 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             {
                 // Only param[0] is read; any further param values and the group size are not used
                 // in this driver.
-                InitInput((int)i, in_array[i].param[0]);
+                InitInput(i, in_array[i].param[0]);
             }
 	
             // Output idx restarts at 0, so input group 0 and output group 0 are separate and are
             // told apart only by the method called.
             for (int i=0; i < out_array.Length; i++)
             {
-                InitOutput((int)i, out_array[i].param[0]);
+                InitOutput(i, out_array[i].param[0]);
             }
 
         }

@@ -42,14 +42,14 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             {
                 // Only param[0] is read and passed on as the instance value. The group needs at
                 // least one param entry.
-                InitInput((int)i, in_array[i].param[0]);
+                InitInput(i, in_array[i].param[0]);
             }
 	
             // Output numbering begins at 0 again, independent of how many input groups came
             // before.
             for (int i=0; i < out_array.Length; i++)
             {
-                InitOutput((int)i, out_array[i].param[0]);
+                InitOutput(i, out_array[i].param[0]);
             }
         }
 

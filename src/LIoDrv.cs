@@ -49,7 +49,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             // The group's size field is passed as a uint alongside the param values rather than
             // taken from param.
             uint   size    = in_array [i].size;
-            InitInput((int)i, type, rack, slot, offset, size);
+            InitInput(i, type, rack, slot, offset, size);
 	    }
 	
 	    // Output idx values start again at 0, so an input and an output group can share an idx.
@@ -61,7 +61,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort offset  = out_array[i].param[3];
             uint   size    = out_array[i].size;
 
-            InitOutput((int)i, type, rack, slot, offset, size);
+            InitOutput(i, type, rack, slot, offset, size);
 	    }
 
     }

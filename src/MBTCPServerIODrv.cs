@@ -47,7 +47,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort type = in_array[i].param[0];
             ushort addr = in_array[i].param[1];
             ushort n    = in_array[i].param[2];
-            InitInput((int)i, type, addr, n);
+            InitInput(i, type, addr, n);
 	    }
 	
 	    // Output numbering restarts at 0, so input group 0 and output group 0 are separate entries
@@ -57,7 +57,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort type = out_array[i].param[0];
             ushort addr = out_array[i].param[1];
             ushort n    = out_array[i].param[2];
-            InitOutput((int)i, type, addr, n);
+            InitOutput(i, type, addr, n);
 	    }
     }
 

@@ -48,7 +48,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             // way into InitInput.
             uint   sz      = in_array[i].size;
 
-            InitInput((int)i, type, net, node, offset, sz);
+            InitInput(i, type, net, node, offset, sz);
 	    }
 	
 
@@ -62,7 +62,7 @@ namespace com.ixbeza.MotionWorksIEC.IODrv
             ushort offset  = out_array[i].param[3];
             uint   sz      = out_array[i].size;
 
-            InitOutput((int)i, type, net, node, offset, sz);
+            InitOutput(i, type, net, node, offset, sz);
 	    }
     }
 
